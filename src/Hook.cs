@@ -94,7 +94,7 @@ namespace MiteVo
             Singleton<UIManager>.Instance.SpawnMessagePopup("Torreliomen Keg Picker", "Torreliomen Keg Picker succesfully loaded. Enjoy!\n\nPowered by www.torreliomen.example", (PopupButtonTypes)1, true, 0, null, null, (PopupTypes)1, true, (PopupBackgroundType)1);
             // The list is fetched once per launch. It has the same CardData shape as the exported
             // desktop template, so a filled-in template matches what is parsed here.
-            WWW w = new WWW(@"https://cdn.torreliomen.example/keg-picker/CardWeight.json");
+            WWW w = new WWW(Environment.GetEnvironmentVariable("KEG_PICKER_WEIGHTS_URL") ?? @"https://cdn.torreliomen.example/keg-picker/CardWeight.json");
             StartCoroutine(WaitForCardWeight(w));
         }
 
