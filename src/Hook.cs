@@ -44,7 +44,7 @@ namespace MiteVo
         [DllImport("mono_hook.dll", EntryPoint = "consolePrint")]
         internal static extern void ConsolePrint(string arg);
         /// <summary>
-        /// Calls itself again whenever Listen throws, with no retry limit, so it returns only once
+        /// Whenever Listen throws, calls itself again on the next frame, with no retry limit, until
         /// a Listen call completes without an exception.
         /// </summary>
         void TryStateListening()
@@ -55,7 +55,7 @@ namespace MiteVo
             }
             catch (Exception)
             {
-                TryStateListening();
+                Invoke(nameof(TryStateListening), 0);
                 return;
             }
         }

@@ -100,6 +100,15 @@ namespace UnityEngine
         internal readonly List<IEnumerator> coroutines = new List<IEnumerator>();
 
         public void StartCoroutine(IEnumerator routine) => coroutines.Add(routine);
+
+        /// <summary>Calls the named method once time seconds have passed, from the next frame on.</summary>
+        public void Invoke(string methodName, float time) => StartCoroutine(Later(methodName, time));
+
+        IEnumerator Later(string methodName, float time)
+        {
+            for (; time > 0; time -= Time.deltaTime) yield return null;
+            Engine.Send(this, methodName);
+        }
     }
 
     public static class Application

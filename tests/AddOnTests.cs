@@ -67,6 +67,19 @@ public class AddOnTests
         Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)), b => b.GetType().Name == "Hook" && ((Component)b).gameObject == flow.gameObject);
     }
 
+    [Fact]
+    public void HookThatWakesBeforeTheFlowExistsListensOnceItDoes()
+    {
+        Environment.SetEnvironmentVariable("KEG_PICKER_WEIGHTS_URL", Ratings("[{ \"templateId\": 1, \"weight\": 80 }]"));
+        var hook = typeof(Main).Assembly.GetType("MiteVo.Hook");
+        typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(hook).Invoke(new GameObject("Early"), null);
+        Engine.Frame();
+        var game = new Game(new[] { 1, 2, 3 });
+        do Engine.Frame(); while (Engine.Waiting);
+        game.EnterPickOne();
+        Assert.Equal("OWNED 1 / <color=green>80</color>", game.Labels[0].text);
+    }
+
     [Theory]
     [InlineData(71, "green")]
     [InlineData(70, "yellow")]
