@@ -3,8 +3,8 @@
  * the offered cards and the carousel, registers for the end of the cards' entry animation, and
  * swaps in the credit text. OnAnimEnded then appends each card's coloured rating to its owned
  * label. While listening, Update checks the hovered objects and shows the hovered card's advice,
- * or the credit text when no card's advice applies. SetCardWeight must supply the ratings before
- * the animation ends or a card is hovered.
+ * or the credit text when no card's advice applies. Until SetCardWeight supplies the ratings, no
+ * card has any.
  */
 using GwentUnity;
 using GwentUnity.InputV1;
@@ -32,7 +32,7 @@ namespace MiteVo
         /// </summary>
         private static float refreshRate = 0.5f;
 
-        private static List<CardData> cardWeight;
+        private static List<CardData> cardWeight = new List<CardData>();
 
         public static void Listen(List<CardView> cards, UICardPollenCarouselKegOpening carousel)
         {

@@ -139,6 +139,7 @@ public class AddOnTests
     {
         var output = RunExample("[{ not json");
         Assert.Contains("at MiteVo.Hook.WaitForCardWeight", output);
+        Assert.DoesNotContain("at MiteVo.KegPickHelper", output);
     }
 
     class Target
