@@ -44,6 +44,8 @@ namespace UnityEngine
             Engine.objects.Remove(gameObject);
         }
 
+        public static void DestroyImmediate(Object obj) => Destroy(obj);
+
         public static void DontDestroyOnLoad(Object obj) { }
     }
 
