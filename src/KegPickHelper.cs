@@ -57,9 +57,8 @@ namespace MiteVo
         public static void OnAnimEnded(BaseInputActionData input)
         {
             UnityEngine.Object[] obj = GameObject.FindObjectsOfType(typeof(TextMeshProUGUI));
-            foreach (object o in obj)
+            foreach (TextMeshProUGUI textMesh in obj)
             {
-                TextMeshProUGUI textMesh = (o as TextMeshProUGUI);
                 if (textMesh.gameObject.name.Equals("OwnedLabel"))
                 {
                     cardCountTexts.Add(textMesh);

@@ -27,9 +27,8 @@ namespace MiteVo
         public static void BindStateMachines(FiniteStateMachine fsm)
         {
             fsm.OnStateChanged.AddListener(OnStateChangedMaster, false);
-            foreach(object state in fsm.GetRegisteredStates())
+            foreach(IBaseState subState in fsm.GetRegisteredStates())
             {
-                IBaseState subState = (state as IBaseState);
                 if(subState.SubStateMachine != null)
                 {
                     BindStateMachines(subState.SubStateMachine);
