@@ -64,13 +64,11 @@ namespace MiteVo
             }
             public T Get()
             {
-                return (T)this.info.GetValue(this.obj, (object[])null);
+                return (T)this.info.GetValue(this.obj, null);
             }
         }
         public static Field<T> FindField<T>(object obj, string name)
         {
-            // A method name with several non-public instance overloads makes GetMethod throw
-            // AmbiguousMatchException instead of returning null.
             FieldInfo field = obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
             if (field == null)
             {
@@ -80,6 +78,8 @@ namespace MiteVo
         }
         public static Method FindMethod(object obj, string name)
         {
+            // A method name with several non-public instance overloads makes GetMethod throw
+            // AmbiguousMatchException instead of returning null.
             MethodInfo method = obj.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
             if (method == null)
             {
